@@ -537,6 +537,10 @@ public class Cylinder : MonoBehaviour {
         }
     }
     private void ChangeMaterial() {
+        allowChangeMaterial = alternateMaterials != null && alternateMaterials.Length > 0;
+        if (allowChangeMaterial) {
+            currentMaterialIndex = cntSequencesCreated % alternateMaterials.Length;
+        }
     }
 
     private void AddJumpOvers() {

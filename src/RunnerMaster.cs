@@ -1,0 +1,5 @@
+using UnityEngine;
+
+// The runner: Cylinder reads only where it stands.
+public class RunnerMaster : MonoBehaviour {
+}
