@@ -99,7 +99,7 @@ public class Cylinder : MonoBehaviour {
         Reset(gameResetter.isTutorial);
 	}
     private void InstantiateGoalPart() {
-        goalPart = Instantiate(prefabCylinderGoal) as GameObject;
+        goalPart = Instantiate(prefabCylinderGoal);
         goalPart.transform.SetParent(gameObject.transform);
         goalPart.SetActive(false);
     }
@@ -193,7 +193,7 @@ public class Cylinder : MonoBehaviour {
     }
     private void InstantiateCubes() {
         for (int i = 0; i < CNT_CUBES; i++) {
-			GameObject cube = Instantiate(prefabCube) as GameObject;
+			GameObject cube = Instantiate(prefabCube);
             cube.transform.SetParent(gameObject.transform);
             cubePool.Add(cube);
             MeshRenderer r = cube.GetComponent<MeshRenderer>();
@@ -206,7 +206,7 @@ public class Cylinder : MonoBehaviour {
 
 	private void InstantiateDiamonds () {
         for (int i = 0; i < CNT_DIAMONDS; i++) {
-            GameObject diamond = Instantiate(prefabDiamond) as GameObject;
+            GameObject diamond = Instantiate(prefabDiamond);
             diamond.transform.SetParent(gameObject.transform);
             diamond.SetActive(false);
             diamondPool.Add(diamond);
@@ -214,7 +214,7 @@ public class Cylinder : MonoBehaviour {
     }
     private void InstantiateCylinderParts() {
         for (int i = 0; i < CNT_CYLINDER_PARTS; i++) {
-            GameObject cylPart = Instantiate(prefabCylinderPart) as GameObject;
+            GameObject cylPart = Instantiate(prefabCylinderPart);
             cylPart.transform.SetParent(gameObject.transform);
             cylinderPartPool.Add(cylPart);
         }
@@ -973,20 +973,20 @@ public class Cylinder : MonoBehaviour {
     }
     private void BuildTutorial() {
         // Tap tutorial
-        tutorialTriggerA = (GameObject)Instantiate(prefabTutorialA);
+        tutorialTriggerA = Instantiate(prefabTutorialA);
         tutorialTriggerA.transform.SetParent(transform);
         tutorialTriggerA.transform.position = new Vector3(createPositionX, transform.position.y, transform.position.z);
         createPositionX += MIN_LANDING_SPACING;
         CreateCube();
         createPositionX += 10f;
         // Flip tutorial
-        tutorialTriggerB = (GameObject)Instantiate(prefabTutorialB);
+        tutorialTriggerB = Instantiate(prefabTutorialB);
         tutorialTriggerB.transform.SetParent(transform);
         tutorialTriggerB.transform.position = new Vector3(createPositionX, transform.position.y, transform.position.z);
         createPositionX += MIN_LANDING_SPACING;
         AddWallAt(createPositionX);
         createPositionX += 2f;
-        tutorialTriggerC = (GameObject)Instantiate(prefabTutorialC);
+        tutorialTriggerC = Instantiate(prefabTutorialC);
         tutorialTriggerC.transform.SetParent(transform);
         tutorialTriggerC.transform.position = new Vector3(createPositionX, transform.position.y, transform.position.z);
         createPositionX += MIN_LANDING_SPACING;
