@@ -767,7 +767,7 @@ public class Cylinder : MonoBehaviour {
             bool alreadycollected = false;
             // dont create diamonds behind cylinder goal position
             // for next level
-            bool behindGoal = (gameResetter.gameMode == GameMode.Stage && position.x >= goalCylinderPartPosX) ? true : false;
+            bool behindGoal = gameResetter.gameMode == GameMode.Stage && position.x >= goalCylinderPartPosX;
             if (!behindGoal) {
                 Quaternion originalRotation = transform.rotation;
                 SetNormalRotation();
@@ -780,7 +780,7 @@ public class Cylinder : MonoBehaviour {
                 }
                 diamond.transform.position = position;
                 gameResetter.actualDiamondIndex++;
-                alreadycollected = (gameResetter.gameMode == GameMode.Stage && gameResetter.IsDiamondCollected(gameResetter.actualDiamondIndex)) ? true : false;
+                alreadycollected = gameResetter.gameMode == GameMode.Stage && gameResetter.IsDiamondCollected(gameResetter.actualDiamondIndex);
                 if (!alreadycollected) {
                     diamond.SetActive(true);
                 }
@@ -959,8 +959,7 @@ public class Cylinder : MonoBehaviour {
             levelLength += diff * 3.5f;
         }
         GameObject leftestGO = (GameObject)cylinderPartPool[leftestCylinderPartIndex];
-        float startX = leftestGO.gameObject.transform.position.x;
-        float posX = startX;
+        float posX = leftestGO.transform.position.x;
         for (;;) {
             posX += cylinderPartWidth;
             if (posX >= levelLength) {
