@@ -6,7 +6,7 @@ public class Cylinder : MonoBehaviour {
 
     private enum ObstacleType { Wall, CreatingSameSide, CreatingDifferentSide, Any };
 
-    private const float rotationSpeed = 600f;
+    private const float MIN_SEQUENCE_LENGTH_SCORE_RANGE = 600f;
     private const int CNT_CUBES = 50;
     private const int CNT_DIAMONDS = 1;
     private const int CNT_CYLINDER_PARTS = 18;
@@ -405,7 +405,7 @@ public class Cylinder : MonoBehaviour {
                         case GameMode.Endless:
                             minSpacing = GameEngineMath.ScaleValueInvertedWithSourceClamped(GameResetter.score, 0f, 500f * Defs.DIFFICULTY_INCREASE_FACTOR, 2f, 0f);
                             maxSpacing = GameEngineMath.ScaleValueInvertedWithSourceClamped(GameResetter.score, 0f, 500f * Defs.DIFFICULTY_INCREASE_FACTOR, 8f, 4f);
-                            minimumSeqLegth = GameEngineMath.ScaleValueInvertedWithSourceClamped(GameResetter.score, 0f, rotationSpeed * Defs.DIFFICULTY_INCREASE_FACTOR, 6f, 4f);
+                            minimumSeqLegth = GameEngineMath.ScaleValueInvertedWithSourceClamped(GameResetter.score, 0f, MIN_SEQUENCE_LENGTH_SCORE_RANGE * Defs.DIFFICULTY_INCREASE_FACTOR, 6f, 4f);
                             if (GameResetter.score > 100) {
                                 extraBoxes = true;
                             }
@@ -550,7 +550,7 @@ public class Cylinder : MonoBehaviour {
             createPositionX += 3f;
         }
         float posXDiamondLeft = lastNonFakeCreatedX;
-        float posXPlusCubeWidthDiamondRight = 0f;
+        float posXDiamondRight = 0f;
 
         float lastSpacingShift = spacingStartXAfterLastSequence + cubeWidth + Defs.MIN_DISTANCE_BETWEEN_BOXES;
 
@@ -596,12 +596,12 @@ public class Cylinder : MonoBehaviour {
         switch (cntJump) {
             case 1:
                 CreateCube();
-                posXPlusCubeWidthDiamondRight = lastCreatedCubeX;
+                posXDiamondRight = lastCreatedCubeX;
                 dixiXJump = lastCreatedCubeX;
                 break;
             case 2:
                 CreateCube();
-                posXPlusCubeWidthDiamondRight = lastCreatedCubeX;
+                posXDiamondRight = lastCreatedCubeX;
                 createPositionX += cubeWidth + Defs.MIN_DISTANCE_BETWEEN_BOXES + FixedRandom.Random(0f, maxJumpableWidth - cubeWidth - 1f);
                 CreateCube();
                 dixiXJump = lastCreatedCubeX;
@@ -610,7 +610,7 @@ public class Cylinder : MonoBehaviour {
                 for (int i = 0; i < 3; i++) {
                     CreateCube();
                     if (i == 0) {
-                        posXPlusCubeWidthDiamondRight = lastCreatedCubeX;
+                        posXDiamondRight = lastCreatedCubeX;
                     }
                     if (i < 2) {
                         createPositionX += cubeWidth + Defs.MIN_DISTANCE_BETWEEN_BOXES;
@@ -624,7 +624,7 @@ public class Cylinder : MonoBehaviour {
         float sequenceEnd = createPositionX;
 
         if (createDiamonds) {
-            float diamondWidth = posXPlusCubeWidthDiamondRight - posXDiamondLeft;
+            float diamondWidth = posXDiamondRight - posXDiamondLeft;
             if (diamondWidth > 4f) {
                 float diDistancePercentage = FixedRandom.Random(0.35f, 0.65f);
                 float diPosX = posXDiamondLeft + (diamondWidth * diDistancePercentage);
@@ -807,9 +807,9 @@ public class Cylinder : MonoBehaviour {
                 MeshRenderer r = cube.GetComponent<MeshRenderer>();
                 r.material = alternateMaterials[currentMaterialIndex];
             }
-            Rigidbody r2 = (Rigidbody)cubePoolBody[index];
-            if(r2 != null) {
-                r2.mass = justCreatingWall ? Defs.BODY_MASS_WALL : 1f;
+            Rigidbody body = (Rigidbody)cubePoolBody[index];
+            if(body != null) {
+                body.mass = justCreatingWall ? Defs.BODY_MASS_WALL : 1f;
             }
             /* Positionen normalisieren und je nach Flag oben oder unten platzieren*/
             position.y = Mathf.Abs(position.y);
