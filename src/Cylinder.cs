@@ -300,10 +300,10 @@ public class Cylinder : MonoBehaviour {
                         distance = distance + 5f;
                     }
                     float distancePercentage = FixedRandom.Random(0.4f, 0.5f);
-                    float dixiX = createPositionX + (distance * distancePercentage);
+                    float diamondX = createPositionX + (distance * distancePercentage);
 
-                    if (ActivateDiamond(new Vector3(dixiX, 1f, 0f), FixedRandom.RandomBool(85) ? !creatingTopCubes : creatingTopCubes)) {
-                        lastDiamondX = dixiX;
+                    if (ActivateDiamond(new Vector3(diamondX, 1f, 0f), FixedRandom.RandomBool(85) ? !creatingTopCubes : creatingTopCubes)) {
+                        lastDiamondX = diamondX;
                     }
 
                 }
@@ -592,19 +592,19 @@ public class Cylinder : MonoBehaviour {
         }
         int cntJump = FixedRandom.Random(1, maxJumps);
 
-        float dixiXJump = Defs.UNDEFINED_POS_X;
+        float lastJumpCubeX = Defs.UNDEFINED_POS_X;
         switch (cntJump) {
             case 1:
                 CreateCube();
                 posXDiamondRight = lastCreatedCubeX;
-                dixiXJump = lastCreatedCubeX;
+                lastJumpCubeX = lastCreatedCubeX;
                 break;
             case 2:
                 CreateCube();
                 posXDiamondRight = lastCreatedCubeX;
                 createPositionX += cubeWidth + Defs.MIN_DISTANCE_BETWEEN_BOXES + FixedRandom.Random(0f, maxJumpableWidth - cubeWidth - 1f);
                 CreateCube();
-                dixiXJump = lastCreatedCubeX;
+                lastJumpCubeX = lastCreatedCubeX;
                 break;
             case 3:
                 for (int i = 0; i < 3; i++) {
@@ -615,7 +615,7 @@ public class Cylinder : MonoBehaviour {
                     if (i < 2) {
                         createPositionX += cubeWidth + Defs.MIN_DISTANCE_BETWEEN_BOXES;
                     } else {
-                        dixiXJump = lastCreatedCubeX;
+                        lastJumpCubeX = lastCreatedCubeX;
                     }
                 }
                 break;
@@ -673,7 +673,7 @@ public class Cylinder : MonoBehaviour {
                 bool middleWall = false;
                 bool wallIsFake = false;
                 if(falseCubes == 0) {
-                    float widthFromLeftCubeToFakeRight = dixiXJump + cubeWidth - (position - cubeWidth);
+                    float widthFromLeftCubeToFakeRight = lastJumpCubeX + cubeWidth - (position - cubeWidth);
                     if(widthFromLeftCubeToFakeRight > maxJumpableWidth * 0.65f) {
                         wallIsFake = true;
                     }
